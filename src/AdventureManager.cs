@@ -474,14 +474,14 @@ public class AdventureManager : MonoBehaviour
         Hero hero = party.heroes[party.active_hero];
         int stress_amt = (hero.striving) ? 4 : 2;
         hero.striving = false; // Reset this, even if it's unused after this point
-        string hero_msg = hero.TakeStress(stress_amt, alt_stat: false, narration: true);
+        string hero_msg = hero.TakeStress(stress_amt, as_helper: false, allow_flip: true);
         if (hero_msg != string.Empty)
         {
             narrator.Say(hero_msg);
         }
         if (hero.helper != null)
         {
-            string helper_msg = hero.helper.TakeStress(1, alt_stat: true, narration: true);
+            string helper_msg = hero.helper.TakeStress(1, as_helper: true, allow_flip: true);
             if (helper_msg != string.Empty)
             {
                 narrator.Say(helper_msg);
