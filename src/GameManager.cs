@@ -115,6 +115,7 @@ public class GameManager : MonoBehaviour
     public void SetUpOpeningChapterText()
     {
         quest_book.chapter_text = quest_book.chapter_texts["ch1"].text;
+        party.chapter_texts_seen.Add("ch1");
     }
 
 	// This method runs to see if the player has completed any quests and triggered a chapter opening yet.

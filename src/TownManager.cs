@@ -86,6 +86,7 @@ public class TownManager : MonoBehaviour {
 
 	public void GoToHealer() {
 		gm.GoToHealer ();
+		ui_dirty = true;
 		sound.Play ("heal");
 	}
 
