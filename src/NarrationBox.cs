@@ -24,10 +24,10 @@ public class NarrationBox : MonoBehaviour {
 
 		// split string into shorter lines
 		int tries = 0;
-		// Text is split at fixed character counts, not at word boundaries; these chunks are added
-		// without a newline, so they join the next line on screen.
+		// Text is split at fixed character counts, not at word boundaries; each chunk becomes a line
+		// of its own.
 		while (s.Length > max_chars_per_line) {
-			lines.Add (s.Substring(0, max_chars_per_line));
+			new_lines.Add (s.Substring(0, max_chars_per_line));
 			s = s.Substring(max_chars_per_line, s.Length - max_chars_per_line);
 			tries++;
 			// Caps splitting at 21 chunks; any text left over is kept as the final line.
