@@ -233,18 +233,18 @@ public static class Scenes
         tavern.mood_bg_bad = new Sprite { name = "bad mood" };
         tavern.money_counter = Txt("Silver");
         tavern.fame_counter = Txt("Fame");
-        tavern.hero_displays = HeroDisplays(tavern.SelectHero);
-        Narration();
-        tavern.prefab_button = PrefabButton();
-
-        tavern.panel_tales = Obj("panel_tales");
-        Txt("Title", tavern.panel_tales, "Tales:");
-        Txt("Hint", tavern.panel_tales, "Click a tale to boast of it.");
-        Obj("Tale Buttons", tavern.panel_tales);
+        // The boast list comes first, so that a hero's name typed while boasting picks the audience.
         tavern.panel_boast_list = Obj("panel_boast_list", null, false);
         Txt("Title", tavern.panel_boast_list, "Boast to:");
         Txt("Hint", tavern.panel_boast_list, "Who hears the tale?");
         Obj("Boast Buttons", tavern.panel_boast_list);
+        tavern.panel_tales = Obj("panel_tales");
+        Txt("Title", tavern.panel_tales, "Tales:");
+        Txt("Hint", tavern.panel_tales, "Click a tale to boast of it.");
+        Obj("Tale Buttons", tavern.panel_tales);
+        tavern.hero_displays = HeroDisplays(tavern.SelectHero);
+        Narration();
+        tavern.prefab_button = PrefabButton();
 
         tavern.panel_tavern_guests = Obj("panel_tavern_guests");
         GameObject guest = Obj("Tavern Guest");
@@ -266,7 +266,7 @@ public static class Scenes
         GameObject window = Obj("Window", modal);
         Obj("Background", window);
         Obj("Frame", window);
-        Obj("Portrait", window).AddComponent<Image>();
+        Obj("Modal Image", window).AddComponent<Image>();
         Txt("Message", window);
         Btn("Yes", window, null);
         Btn("No", window, null);

@@ -64,6 +64,12 @@ public class SoundPlayer : MonoBehaviour
     case "victory":
       source.PlayOneShot(win);
       break;
+    case "win":
+      source.PlayOneShot(win);
+      break;
+    case "lose":
+      source.PlayOneShot(lose);
+      break;
     case "story":
       source.PlayOneShot(story);
       break;

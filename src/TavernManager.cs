@@ -562,6 +562,7 @@ public class TavernManager : MonoBehaviour {
 				narrator.Say(h.name + " had a tough time learning more, but at least got to relax a little.");
 				sound.Play("lose");
 				h.ReduceStress(1); // learning is stressful! but a little bit of a break from adventuring.
+				ui_dirty = true; // removes the spent tale's button
 			} // closes if/else failed to learn
 
 		} // closes if/else skill is maxed already
