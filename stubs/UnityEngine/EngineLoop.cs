@@ -131,12 +131,7 @@ namespace UnityEngine
 
         internal static void Destroy(Object obj)
         {
-            if (obj is Component c && !(obj is Transform))
-            {
-                c.gameObject.components.Remove(c);
-                return;
-            }
-            GameObject g = obj is Transform t ? t.gameObject : (GameObject)obj;
+            GameObject g = (GameObject)obj;
             MarkDestroyed(g);
             destroyedThisFrame.Add(g);
         }

@@ -12,11 +12,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => EngineLoop.Destroy(obj);
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-            if (target is GameObject g) g.kept = true;
-            else if (target is Component c) c.gameObject.kept = true;
-        }
+        public static void DontDestroyOnLoad(Object target) => ((GameObject)target).kept = true;
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
@@ -121,7 +117,6 @@ namespace UnityEngine
         public Vector3 position { get; set; }
         public Vector3 localPosition { get; set; }
         public Quaternion rotation { get; set; } = Quaternion.identity;
-        public int childCount => children.Count;
 
         public Transform GetChild(int index) => children[index];
 
