@@ -62,8 +62,6 @@ public class SoundPlayer : MonoBehaviour
       source.PlayOneShot(heal);
       break;
     case "victory":
-      source.PlayOneShot(win);
-      break;
     case "win":
       source.PlayOneShot(win);
       break;

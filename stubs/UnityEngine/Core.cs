@@ -183,12 +183,5 @@ namespace UnityEngine
         public void Play() => isPlaying = clip != null;
         public void Stop() => isPlaying = false;
         public void PlayOneShot(AudioClip oneShot) => playedOneShots.Add(oneShot);
-
-        internal override Component CopyTo(GameObject target)
-        {
-            AudioSource copy = (AudioSource)base.CopyTo(target);
-            copy.playedOneShots = new List<AudioClip>();
-            return copy;
-        }
     }
 }

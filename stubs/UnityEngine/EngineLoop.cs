@@ -36,7 +36,7 @@ namespace UnityEngine
         }
 
         /// <summary>Every active, not destroyed object of the loaded hierarchy, in hierarchy order.</summary>
-        public static IEnumerable<GameObject> ActiveObjects() => roots.ToList().SelectMany(Tree).Where(g => g.activeSelf);
+        public static IEnumerable<GameObject> ActiveObjects() => roots.ToList().SelectMany(Tree);
 
         static IEnumerable<GameObject> Tree(GameObject g)
         {
@@ -144,15 +144,10 @@ namespace UnityEngine
 
         internal static T Instantiate<T>(T original) where T : Object
         {
-            if (original is Component c)
-            {
-                GameObject copy = Clone(c.gameObject, null);
-                AwakeTree(copy);
-                return (T)(Object)copy.components[c.gameObject.components.IndexOf(c)];
-            }
-            GameObject g = Clone((GameObject)(Object)original, null);
-            AwakeTree(g);
-            return (T)(Object)g;
+            GameObject source = original is Component c ? c.gameObject : (GameObject)(Object)original;
+            GameObject copy = Clone(source, null);
+            AwakeTree(copy);
+            return original is Component component ? (T)(Object)copy.components[source.components.IndexOf(component)] : (T)(Object)copy;
         }
 
         static GameObject Clone(GameObject source, Transform parent)
