@@ -80,6 +80,7 @@ public class MusicPlayer : MonoBehaviour
             default:
 				// Stopping here sends the request to the immediate branch below.
 				source.Stop ();
+				incoming_song = null;
 				break;
 		}
 

@@ -230,6 +230,7 @@ public class QuestBook : MonoBehaviour {
 		if (quests.ContainsKey (lookup_string.ToLower ())) {
 			Debug.Log ("Active quest set: " + name);
 			active_quest = quests[lookup_string.ToLower ()];
+			pending_silver = 0;
 		} else {
 			Debug.LogError ("Couldn't find quest: " + source + ", " + name);
 		}

@@ -541,6 +541,7 @@ public class TavernManager : MonoBehaviour {
 		Debug.Log("Confirm!");
 		modal_window.CloseModalWindow();
 		panel_tavern_actions.SetActive(true);
+		SetState(TAVERN_STATE.PLAYER_TURN);
 		// Relies on active_hero and last_tale_considered still holding the values from
 		// StartBoasting; only the modal comes in between.
 		Hero h = party.heroes[party.active_hero];
@@ -577,6 +578,7 @@ public class TavernManager : MonoBehaviour {
 		modal_window.CloseModalWindow();
 		panel_tavern_actions.SetActive(true);
 		narrator.Say("\"No? All right, then.\"");
+		SetState(TAVERN_STATE.PLAYER_TURN);
 	} // closes CancelLearnSkill
 
 	/// <summary>

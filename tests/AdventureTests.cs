@@ -48,6 +48,9 @@ public class AdventureTests
         Assert.Equal(1, party.quests_completed);
         Assert.Equal(3, party.heroes[0].tales.Count(t => t.tale_type == TALE_TYPE.CLEARED_CHALLENGE));
         Assert.Equal(new[] { "Windy Meadow", "Dark Woods", "Rushing River" }, party.completed_challenge_names);
+        Play.Click("Forward");
+        Assert.Equal("Story", Play.Scene);
+        Assert.False(Play.Find<AudioSource>("Music Player").isPlaying);
     }
 
     [Fact]
@@ -61,6 +64,13 @@ public class AdventureTests
         Play.Click("Rest");
         Assert.Equal("GameOver", Play.Scene);
         Assert.InRange(party.heroes[0].health, 2, 6);
+
+        Play.Clicks("Title", "Start", "Go");
+        foreach (string skill in new[] { "Pathfinding", "Animals", "Fighting", "Hiking", "Repair" })
+            for (int i = 0; i < 6; i++) Play.Game.party.heroes[0].RaiseSkill(skill);
+        Play.Clicks("The Lost Lamb", "Go", "Strive", "Tracks (Pathfinding 8)", "Strive", "Dog (Animals 8)", "Next Challenge",
+            "Strive", "Wolf (Fighting 10)", "Strive", "Path (Hiking 9)", "Ford the river", "Strive", "Raft (Repair 9)", "Victory!");
+        Assert.StartsWith("Party's silver: 0 + 9 = 9 SP", Play.Find<Text>("Narration").text);
     }
 
     [Fact]

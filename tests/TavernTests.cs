@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -107,11 +109,20 @@ public class TavernTests
         Play.Click("No");
         Assert.Null(GameObject.Find("Modal Canvas"));
         Assert.Single(juniper.tales);
+        Play.Click("Thistle");
+        Assert.Contains("Juniper looked at Thistle", Narration);
+        Play.Click("No");
 
         Play.Clicks("Juniper", "Cleared challenge: Hiking", "Peat", "Yes");
         Assert.Equal(2, juniper.GetSkill("Hiking"));
         Assert.Empty(juniper.tales);
         Assert.Equal("win", Play.Find<AudioSource>("Sound Player").playedOneShots.Last().name);
+        TextWriter stderr = Console.Error, log = new StringWriter();
+        Console.SetError(log);
+        Play.Click("Peat");
+        Console.SetError(stderr);
+        Assert.DoesNotContain("Error", log.ToString());
+        Assert.Contains("Juniper looked at Peat", Narration);
 
         foreach (string s in new[] { "Charm", "Cooking", "Farming", "Flying", "Magic", "Logic" })
             for (int i = 0; i < 6; i++) juniper.RaiseSkill(s);
