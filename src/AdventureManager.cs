@@ -576,6 +576,7 @@ public class AdventureManager : MonoBehaviour
             panel_actions.SetActive(false);
             Invoke("GoToQuestFailureScreen", 3f);
             music.Play("sad");
+            return;
         }
         // Update things like rounds left
         if (quest_book.active_challenge.rounds != -1)

@@ -61,6 +61,7 @@ public class GameManager : MonoBehaviour
         }
 
         quest_book = (GameObject.Find("Quest Book")).GetComponent<QuestBook>();
+        SceneManager.sceneLoaded -= OnLevelLoaded;
         SceneManager.sceneLoaded += OnLevelLoaded;
     }
 
@@ -145,6 +146,7 @@ public class GameManager : MonoBehaviour
                     quest_book.chapter_text = st.text;
                     party.chapter_texts_seen.Add(st.name);
                     SceneManager.LoadScene("Story");
+                    break;
                 }
             }
 		}
@@ -197,7 +199,7 @@ public class GameManager : MonoBehaviour
     {
         Reset();
         BinaryFormatter bf = new BinaryFormatter();
-        FileStream fs = File.Open(Application.persistentDataPath + "/save.dat", FileMode.Open);
+        using FileStream fs = File.Open(Application.persistentDataPath + "/save.dat", FileMode.Open);
         party = (Party)bf.Deserialize(fs);
         fs.Close();
 

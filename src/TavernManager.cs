@@ -425,6 +425,7 @@ public class TavernManager : MonoBehaviour {
 		// The tale isn't spent; it stays in the hero's list.
 		panel_boast_list.SetActive(false);
 		panel_tavern_actions.SetActive(true);
+		panel_tales.SetActive(true);
 		narrator.Say(party.heroes[party.active_hero].name + " chattered about the latest adventure.");
 		SetState(TAVERN_STATE.PLAYER_TURN);
 	} // closes CancelBoast()
@@ -541,6 +542,7 @@ public class TavernManager : MonoBehaviour {
 		Debug.Log("Confirm!");
 		modal_window.CloseModalWindow();
 		panel_tavern_actions.SetActive(true);
+		panel_tales.SetActive(true);
 		SetState(TAVERN_STATE.PLAYER_TURN);
 		// Relies on active_hero and last_tale_considered still holding the values from
 		// StartBoasting; only the modal comes in between.
@@ -577,6 +579,7 @@ public class TavernManager : MonoBehaviour {
 	public void CancelLearnSkill() {
 		modal_window.CloseModalWindow();
 		panel_tavern_actions.SetActive(true);
+		panel_tales.SetActive(true);
 		narrator.Say("\"No? All right, then.\"");
 		SetState(TAVERN_STATE.PLAYER_TURN);
 	} // closes CancelLearnSkill
@@ -644,7 +647,7 @@ public class TavernManager : MonoBehaviour {
 				string msg = "Spend this tale to raise your skill at " + t.skill + "? (" + chance_to_raise_skill.ToString() + "% success chance.)";
 				modal_window.OpenModalWindow(ConfirmLearnSkill,CancelLearnSkill,msg,gm.portraits[h.name]);
 
-			} //closes the tavern skill check
+			} else CancelBoast(); //closes the tavern skill check; others can't teach, so the boast ends
 
 		// All others: current options for recruitable heroes:
 		} else if (h.role == CHARACTER_ROLE.RECRUITABLE) {

@@ -112,6 +112,12 @@ public class TavernTests
         Play.Click("Thistle");
         Assert.Contains("Juniper looked at Thistle", Narration);
         Play.Click("No");
+        Play.Clicks("Juniper", "Cleared challenge: Hiking", "Thistle");
+        Assert.Contains("Juniper chattered about the latest adventure.", Narration);
+        Assert.Single(juniper.tales);
+        Play.Click("Thistle");
+        Assert.Contains("Want me to join up with your group?", Play.Find<Text>("Message").text);
+        Play.Click("No");
 
         Play.Clicks("Juniper", "Cleared challenge: Hiking", "Peat", "Yes");
         Assert.Equal(2, juniper.GetSkill("Hiking"));
