@@ -49,7 +49,6 @@ public class AdventureManager : MonoBehaviour
     private bool ui_dirty = true;
     private bool state_changed = true;
 
-    private static Dictionary<string, int> ao;
 
     void Start()
     {

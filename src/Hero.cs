@@ -51,10 +51,6 @@ public class Hero {
 	public int health = 10;
 	public int health_max = 10;
 
-	private static Dictionary<string, int> aq;
-	private static Dictionary<string, int> ar;
-	private static Dictionary<string, int> at;
-
 	/// <summary>
 	/// Unknown role text becomes TAVERN, unknown mood CHEERFUL, unknown race EARTHBOUND.
 	/// </summary>

@@ -20,7 +20,6 @@ public class Party {
 	public List<string> chapter_texts_seen;
 	public bool just_returned = true;
 
-	private static Dictionary<string, int> av;
 
 	public Party() {
 		available_quests = new List<string>();

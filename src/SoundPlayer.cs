@@ -20,9 +20,6 @@ public class SoundPlayer : MonoBehaviour
   private AudioSource source;
 
 
-  static Dictionary<string, int> aw;
-
-
   // -- Standard unity functions ------------------------
 
   // A singleton.
