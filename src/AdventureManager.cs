@@ -55,7 +55,7 @@ public class AdventureManager : MonoBehaviour
         gm = GameObject.Find("Game Manager").GetComponent<GameManager>();
         party = gm.party;
         challenge_panel = GameObject.Find("Challenge Panel");
-        challenge_steps_holder = GameObject.Find("Challenge Steps Holder").gameObject;
+        challenge_steps_holder = GameObject.Find("Challenge Steps Holder");
         narrator = (GameObject.Find("Narration Text")).GetComponent<NarrationBox>();
 
         choice_holder = panel_next_challenge_choice.transform.GetChild(1).gameObject;
@@ -64,7 +64,6 @@ public class AdventureManager : MonoBehaviour
         sound = (GameObject.Find("Sound Player")).GetComponent<SoundPlayer>();
         music = (GameObject.Find("Music Player")).GetComponent<MusicPlayer>();
 
-        quest_book = (GameObject.Find("Quest Book")).GetComponent<QuestBook>();
         if (quest_book.active_quest.name == string.Empty)
         {
             Debug.Log("Unity is running in editor mode, directly from the adventure screen. Starting a default quest.");
@@ -654,7 +653,7 @@ public class AdventureManager : MonoBehaviour
 		} else if (CHOICES.Count == 1) {
 			button_nextchallenge.SetActive(true);
 		} else {
-			panel_next_challenge_choice.SetActive(true);;
+			panel_next_challenge_choice.SetActive(true);
 
 			DestroyChoiceButtons(choice_holder);
 			foreach (string choice in quest_book.active_challenge.choices) {
@@ -736,7 +735,7 @@ public class AdventureManager : MonoBehaviour
 
     void MakeButtonForSkill(GameObject panel, string skill, int value)
     {
-        Button b = Instantiate(prefab_button, transform.position, transform.rotation) as Button;
+        Button b = Instantiate(prefab_button, transform.position, transform.rotation);
         b.name = "Button For " + skill;
         string button_text = skill + " " + value.ToString();
         b.transform.SetParent(panel.transform, false); // True means "world pos stays the same", not what I want but whatever.
@@ -745,7 +744,7 @@ public class AdventureManager : MonoBehaviour
 
     void MakeButtonForChallengeStep(GameObject panel, int step_number, string desc, string skill, int difficulty)
     {
-        Button b = Instantiate(prefab_button, transform.position, transform.rotation) as Button;
+        Button b = Instantiate(prefab_button, transform.position, transform.rotation);
         b.name = "Button For " + skill;
         string button_text = desc + " (" + skill + " " + difficulty.ToString() + ")";
         b.transform.SetParent(panel.transform, false); // True means "world pos stays the same", not what I want but whatever.
@@ -756,7 +755,7 @@ public class AdventureManager : MonoBehaviour
     Button MakeButtonForHero(GameObject panel, int hero_number)
     {
         Hero h = party.heroes[hero_number];
-        Button b = Instantiate(prefab_button, transform.position, transform.rotation) as Button;
+        Button b = Instantiate(prefab_button, transform.position, transform.rotation);
         b.name = "Button For " + h.name;
         b.GetComponentInChildren<Text>().text = h.name;
         b.transform.SetParent(panel.transform, false); // True means "world pos stays the same", not what I want but whatever.
@@ -765,7 +764,7 @@ public class AdventureManager : MonoBehaviour
 
     void MakeButtonForChallengeChoice(GameObject panel, string target, string text = "")
     {
-        Button b = Instantiate(prefab_button, transform.position, transform.rotation) as Button;
+        Button b = Instantiate(prefab_button, transform.position, transform.rotation);
         b.name = (text == string.Empty)?target:text;
         b.GetComponentInChildren<Text>().text = (text == string.Empty)?target:text;
         b.transform.SetParent(panel.transform, false);
@@ -774,7 +773,7 @@ public class AdventureManager : MonoBehaviour
 
     void MakeButtonForCancel(GameObject panel)
     {
-        Button b = Instantiate(prefab_button, transform.position, transform.rotation) as Button;
+        Button b = Instantiate(prefab_button, transform.position, transform.rotation);
         b.name = "Cancel";
         b.GetComponentInChildren<Text>().text = "(Cancel)";
         b.transform.SetParent(panel.transform, false);

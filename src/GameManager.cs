@@ -127,7 +127,7 @@ public class GameManager : MonoBehaviour
             // skip if we've seen this text already
             if (party.chapter_texts_seen.Contains(st.name))
             {
-                continue;;
+                continue;
             }
             else
             {

@@ -168,7 +168,7 @@ public class QuestBook : MonoBehaviour {
 			c.silver = XMLGetInt (node.SelectSingleNode("silver"));
 			c.rounds = XMLGetInt (node.SelectSingleNode("rounds"));
 			// A missing or zero rounds value means unlimited rounds.
-			if (c.rounds == 0) { c.rounds = -1; };
+			if (c.rounds == 0) { c.rounds = -1; }
 			// Any value other than exactly "false" enables any order.
 			c.any_order = node.SelectSingleNode("any_order").InnerXml != "false";
 			c.tags_csv = node.SelectSingleNode("tags_csv").InnerXml;

@@ -175,7 +175,7 @@ public class TavernManager : MonoBehaviour {
 
 		for (int n=0; n<tavern_guests.Count; n++) {
 			Hero h = tavern_guests[n];
-			GameObject e = (GameObject)GameObject.Instantiate(prefab_tavern_guest_display, transform.position, transform.rotation);
+			GameObject e = GameObject.Instantiate(prefab_tavern_guest_display, transform.position, transform.rotation);
 			e.transform.SetParent(panel_tavern_guests.transform);
 
 			// All UI interactive elements of Tavern Guest prefab:
@@ -434,7 +434,7 @@ public class TavernManager : MonoBehaviour {
 	/// Used for making the tale choice buttons for heroes.
 	/// </summary>
 	UnityEngine.UI.Button MakeButtonForTale (GameObject panel, Tale t) {
-		UnityEngine.UI.Button b = (UnityEngine.UI.Button)GameObject.Instantiate(prefab_button,
+		UnityEngine.UI.Button b = GameObject.Instantiate(prefab_button,
 			Vector3.zero,
 			this.transform.rotation);
 			b.transform.localPosition = Vector3.zero;
@@ -453,7 +453,7 @@ public class TavernManager : MonoBehaviour {
 	/// Used for making the selection buttons for party heroes.
 	/// </summary>
 	UnityEngine.UI.Button MakeButtonForHero (GameObject panel, int hero_number) {
-		UnityEngine.UI.Button b = (UnityEngine.UI.Button)GameObject.Instantiate(prefab_button,
+		UnityEngine.UI.Button b = GameObject.Instantiate(prefab_button,
 			this.transform.position,
 			this.transform.rotation);
 
@@ -473,7 +473,7 @@ public class TavernManager : MonoBehaviour {
 	} // closes MakeButtonForHero()
 
 	void MakeButtonForCancel (GameObject panel) {
-		UnityEngine.UI.Button b = (UnityEngine.UI.Button)GameObject.Instantiate(prefab_button,
+		UnityEngine.UI.Button b = GameObject.Instantiate(prefab_button,
 			this.transform.position,
 			this.transform.rotation);
 

@@ -59,7 +59,7 @@ public class TownManager : MonoBehaviour {
 		for (int i = 0; i < party.available_quests.Count; i++) {
 			// FetchQuest is given the stored entry and an empty second argument.
 			Quest q = quest_book.FetchQuest (party.available_quests [i], string.Empty);
-			GameObject c = (GameObject)Instantiate (prefab_quest, transform.position, transform.rotation);
+			GameObject c = Instantiate (prefab_quest, transform.position, transform.rotation);
 			c.transform.SetParent (panel_quests.transform);
 			c.transform.Find ("Name").GetComponent<Text> ().text = q.name;
 			c.transform.Find ("Description").GetComponent<Text> ().text = q.description;
