@@ -165,7 +165,7 @@ public class Hero {
 		MOOD[] moods = new MOOD[]{ MOOD.BRAVE, MOOD.CALM, MOOD.CAREFUL, MOOD.CHEERFUL };
 		// Random.Range with int bounds excludes the upper bound, so each of the four moods is
 		// picked equally; the current mood counts as no change.
-		MOOD new_mood = moods[Random.Range(0, 4)];
+		MOOD new_mood = moods[Random.Range(0, moods.Length)];
 		if (new_mood != mood) {
 			mood = new_mood;
 			return true; // it changed

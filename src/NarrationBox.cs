@@ -54,12 +54,10 @@ public class NarrationBox : MonoBehaviour {
 
 	public void Say(Hero h, string s) {
 		// replace tokens with correct pronouns
-		bool pronouns_set = true;
-		bool male = h.male;
-		if (!male) {
+		if (!h.male) {
 			// "$he" is replaced before "$his", so "$his" becomes "shes" for female heroes.
 			s = s.Replace("$he","she").Replace("$him", "her").Replace("$his", "her");
-		} else if (male == pronouns_set) {
+		} else {
 			// For male heroes only the '$' marker is stripped, leaving "he", "him" and "his".
 			s = s.Replace("$","");
 		}

@@ -39,7 +39,6 @@ public class Tale {
 	/// </summary>
 	public string GetText (bool conversational=false) {
 		string s="";
-		bool c = conversational;
 		switch(tale_type) {
 			case TALE_TYPE.CLEARED_CHALLENGE: s = "Cleared challenge: " + skill; break;
 			case TALE_TYPE.CRIT_FAIL: s = "Crit Fail: " + skill; break;

@@ -550,7 +550,7 @@ public class TavernManager : MonoBehaviour {
 		Tale t = h.last_tale_considered;
 		string s = t.skill;
 		int n = h.GetSkill(s);
-		if (n==6) {
+		if (n==Hero.MAX_SKILL_LEVEL) {
 			narrator.Say(h.name + "s skill was already elite.");
 			return;
 		} else {
