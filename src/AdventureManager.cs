@@ -368,7 +368,7 @@ public class AdventureManager : MonoBehaviour
         narrator.Say(hero.name + " uses " + skill + " against \"" + quest_book.active_challenge.steps[which_step].desc + "\". ");
         // Roll the die!
         int roll = Roll(3);
-        int temp_roll = roll;
+        int die_roll = roll;
         string result_text = "Roll: " + roll.ToString();
         roll += skill_points;
         result_text += "+" + skill_points;
@@ -421,7 +421,7 @@ public class AdventureManager : MonoBehaviour
         {
             cs.passed = true;
             ui_dirty = true;
-            if (temp_roll >= 17)
+            if (die_roll >= 17)
             {
                 AwardTale(hero, TALE_TYPE.CRIT_SUCCESS, skill, 1, "Critical success!");
             }
@@ -444,7 +444,7 @@ public class AdventureManager : MonoBehaviour
         }
         else
         {
-            if (temp_roll <= 3)
+            if (die_roll <= 3)
             {
                 AwardTale(hero, TALE_TYPE.CRIT_FAIL, skill, -1, "Critical failure!");
             }
@@ -647,10 +647,10 @@ public class AdventureManager : MonoBehaviour
 		party.quest_progress++;
 		Debug.Log("End of challenge. # of choices: " + quest_book.active_challenge.choices.Count);
 		
-		List<string> CHOICES = quest_book.active_challenge.choices;
-		if (CHOICES.Count == 0) {
+		List<string> choices = quest_book.active_challenge.choices;
+		if (choices.Count == 0) {
 			EndQuestWithVictory();
-		} else if (CHOICES.Count == 1) {
+		} else if (choices.Count == 1) {
 			button_nextchallenge.SetActive(true);
 		} else {
 			panel_next_challenge_choice.SetActive(true);

@@ -286,9 +286,9 @@ public class Hero {
 		foreach(int skill_points in skills.Values) {
 			total_skill_points += skill_points;
 		}
-		int success_chance = total_skill_points * 3;
-		success_chance = Mathf.Min(100, Mathf.Max(0, success_chance));
-		return 100 - success_chance;
+		int chance_lost = total_skill_points * 3;
+		chance_lost = Mathf.Min(100, Mathf.Max(0, chance_lost));
+		return 100 - chance_lost;
 	}
 
 }

@@ -210,10 +210,10 @@ public class TavernManager : MonoBehaviour {
 			GameObject ui_hero = hero_displays[n];
 			ui_hero.SetActive(true); // inactive = does not show
 			// Child indices follow the hero display prefab layout.
-			Transform chain = ui_hero.transform.GetChild(1);
-			Image img_hero_bg = chain.GetComponent<Image>();
-			Image img_hero = chain.GetChild(0).GetComponent<Image>();
-			Transform game_obj_for_others = chain.GetChild(1);
+			Transform portrait_panel = ui_hero.transform.GetChild(1);
+			Image img_hero_bg = portrait_panel.GetComponent<Image>();
+			Image img_hero = portrait_panel.GetChild(0).GetComponent<Image>();
+			Transform game_obj_for_others = portrait_panel.GetChild(1);
 			GameObject active_hero = game_obj_for_others.GetChild(0).gameObject;
 			Text name = game_obj_for_others.GetChild(1).GetComponent<Text>();
 			Text skills = ui_hero.transform.GetChild(0).GetComponent<Text>();
